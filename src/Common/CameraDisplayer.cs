@@ -1,9 +1,6 @@
-using MManager.Pages.isakpage;
 using MManager.Remote.ServerInterfaces;
 using MManager.Remote.StationInterfaces;
-using MManager.Remote.Vector;
 using MShared.Common;
-using Profile;
 using System;
 using System.Collections.Generic;
 using System.Linq;

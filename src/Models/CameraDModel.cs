@@ -1,6 +1,4 @@
-using MManager.Pages.isakpage;
 using MShared.Common;
-using Profile;
 using MManager.Common;
 using MManager.Remote.ServerInterfaces;
 

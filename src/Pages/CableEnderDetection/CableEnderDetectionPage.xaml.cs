@@ -1,16 +1,7 @@
-using MManager.Detectors;
 using MManager.Models;
-using MManager.Pages.DynamicRoutePage;
-using MManager.Pages.isakpage;
-using MManager.Pages.IsakTaskPage;
-using MManager.Remote.AlgorithmInterfaces;
-using MManager.Remote.AlgorithmInterfaces.Obtains;
 using MManager.Remote.ServerInterfaces;
 using MManager.Remote.StationInterfaces;
-using MManager.Remote.Vector;
-using MManager.Utility;
 using MShared.Common;
-using OpenCvSharp.WpfExtensions;
 using System.CodeDom.Compiler;
 using System.Net.Http;
 using System.Text.Json;

@@ -1,6 +1,3 @@
-using MManager.Pages.DynamicRoutePage;
-using MManager.Pages.isakpage;
-using MManager.Pages.IsakTaskPage;
 using MShared.Common;
 using System.CodeDom.Compiler;
 using System.Net.Http;

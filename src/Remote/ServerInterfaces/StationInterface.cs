@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using MShared.Common;
-using MShared.Utils;
 
 namespace MManager.Remote.ServerInterfaces
 {

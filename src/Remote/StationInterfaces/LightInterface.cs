@@ -18,6 +18,7 @@ namespace MManager.Remote.StationInterfaces
         public async Task<List<LightStatus>?> Status()
         {
             HttpMethodResult rst = await Post("/LightController/Status");
+            message = rst.Succeed ? "" : (rst.Data ?? "");
             var empty = new List<LightStatus>();
             return rst.Succeed ? (JsonSerializer.Deserialize<List<LightStatus>>(rst.Data) ?? empty) : empty;
         }

@@ -1,11 +1,14 @@
 using MManager.Remote;
 using MManager.Remote.ServerInterfaces;
 using MManager.Remote.StationInterfaces;
+using MManager.Common;
+using MManager.Pages.SystemSetting.Pages;
 using MShared;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
+using System.Text.Json;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -131,7 +134,7 @@ public partial class PlanImageControl : UserControl
         ccPlan.IsEnabled = false;
         var path = System.IO.Path.GetFullPath($"{Config.ReceivedDataDir}/{win?.station?.Name}/Plan.jpg");
         var url0 = $"{Config.CentralServerURL}/Data/{win?.station?.Name}/Plan.jpg";
-        var url1 = $"{win?.station?.IP}:{Config.StationHttpPort}/Data/Plan.jpg";
+        var url1 = $"http://{win?.station?.IP}:{Config.StationHttpPort}/Data/Plan.jpg";
         // The central server is tried first; the station is asked only when that download returns
         // false, and both write to the same local path.
         var downloaded = await DownloadPlanImage(url0, path) || await DownloadPlanImage(url1, path);
@@ -143,7 +146,23 @@ public partial class PlanImageControl : UserControl
             ChangePlanImage(path);
         }
         elements = await win?.Intf<DBInterface>()?.List<MStation.Entities.MapElementV>();
-
+        DrawElements();
+    }
+    /// <summary>
+    /// Draws each rectangle and ellipse element from its {x, y, w, h} data, in place of what the
+    /// previous load drew; background elements draw nothing.
+    /// </summary>
+    private void DrawElements()
+    {
+        cvsElements.Children.OfType<System.Windows.Shapes.Path>().ToList().ForEach(cvsElements.Children.Remove);
+        foreach (var element in elements.Where(e => e.shape is "RECTANGLE" or "ELLIPSE" && !string.IsNullOrEmpty(e.data)))
+        {
+            var d = JsonSerializer.Deserialize<GetMapElementDataPage.MapElementData>(element.data!);
+            var path = new System.Windows.Shapes.Path { Stroke = Brushes.Red, StrokeThickness = 2 };
+            cvsElements.Children.Add(path);
+            new UIShapePaintor(path).Draw(element.shape == "RECTANGLE" ? UIShapePaintor.Shape.Rectangle : UIShapePaintor.Shape.Ellipse,
+                new Point(d.x, d.y), new Point(d.x + d.w, d.y + d.h));
+        }
     }
     private async Task<bool> DownloadPlanImage(string url, string localPath)
     {

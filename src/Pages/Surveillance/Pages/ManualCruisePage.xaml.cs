@@ -1,5 +1,4 @@
 using MManager.Common;
-using MManager.Remote.InterfaceForms;
 using MManager.Remote.StationInterfaces;
 using MManager.Windows;
 using MShared.Common;

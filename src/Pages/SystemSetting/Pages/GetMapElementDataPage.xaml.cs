@@ -1,4 +1,3 @@
-using MManager.Pages.CheckSingal.Pages;
 using System;
 using System.IO;
 using System.Linq;

@@ -64,7 +64,7 @@ namespace MManager.Pages.SystemSetting.Pages
                 {
                     var data = EntityConvertor.Convert<RS485Device>(page.DataContext);
                     // type_id comes from the combo box selection, not from the converted model.
-                    data.type_id = (int)page.cmbType.SelectedValue;
+                    data.type_id = (long)page.cmbType.SelectedValue;
                     if (await win.Intf<DBInterface>().Update<RS485Device>(data, true))
                     {
                         await Reload();
@@ -102,7 +102,7 @@ namespace MManager.Pages.SystemSetting.Pages
                 var data = EntityConvertor.Convert<RS485Device>(page.DataContext);
                 // As with editing, the type is taken from the combo box before the record is
                 // appended.
-                data.type_id = (int)page.cmbType.SelectedValue;
+                data.type_id = (long)page.cmbType.SelectedValue;
                 if (await win.Intf<DBInterface>().Append<RS485Device>(data, true))
                 {
                     await Reload();

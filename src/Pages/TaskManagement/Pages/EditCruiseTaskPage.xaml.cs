@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using MStation.Entities;
 using MManager.Remote.StationInterfaces;
 using MManager.Models;
-using MShared.Utilities;
 
 namespace MManager.Pages.TaskManagement.Pages
 {

@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 using MStation.Entities;
 using MManager.Remote.StationInterfaces;
 using MManager.Models;
-using MShared.Utilities;
 
 namespace MManager.Pages.TaskManagement.Pages;
 

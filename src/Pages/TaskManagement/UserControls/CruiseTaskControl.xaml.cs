@@ -102,6 +102,11 @@ public partial class CruiseTaskControl : UserControl
 
 	private async void btnRun_Click(object sender, RoutedEventArgs e)
 	{
+		var id = long.Parse((sender as Button)?.CommandParameter.ToString() ?? "-1");
+		if (id > 0 && !await win.Intf<Remote.StationInterfaces.CruiseTaskInterface>().Run(Convert.ToInt32(id)))
+		{
+			MessageBox.Show("执行失败了.");
+		}
 	}
 
 	private bool ShowEditPage(EditCruiseTaskPage page, bool append)
