@@ -128,7 +128,7 @@ namespace MManager
             Logger.Info(this, $"ShowRealtimeVideoWindow({cid}), allowed={allowed}, playing={playing}");
             wnd.ShowDialog();
             displayer.Detach(wnd.imgVideo);
-            displayer.Display(cid, CameraDisplayer.StreamType.Sub);
+            displayer.Display(cid, CameraDisplayer.StreamType.None);
         }
     }
 }

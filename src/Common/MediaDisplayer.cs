@@ -196,22 +196,23 @@ namespace MManager.Common
         private void StartDisplaying()
         {
             int errCount = 0;
-            // The interval is fixed when the thread starts, so later Display(fps) calls do not
-            // change the pace of this loop. fps must be positive; 25 gives 40 ms.
-            int period = 1000 / fps;  // 计算帧间隔时间（毫秒）
 
             // 只在满足以下条件时显示：
             // 1. 未正在关闭
             // 2. 显示标志为 true
-            // 3. 有至少一个可见的 Image 控件
+            // 3. 有至少一个关联的 Image 控件
             // 4. 队列中有多于 1 帧
             while (!closing && errCount < 15)
             {
+                // The interval is taken on each pass, so a later Display(fps) changes the pace of
+                // this loop. fps must be positive; 25 gives 40 ms.
+                int period = 1000 / fps;  // 计算帧间隔时间（毫秒）
                 if (display)
                 {
-                    // Frames are pushed only while some image is visible and more than one frame
-                    // is buffered.
-                    if (images.Any(img => img.Visibility == Visibility.Visible) && queue.Count > 1)
+                    // Frames are pushed only while some image is attached and more than one frame
+                    // is buffered; Visibility belongs to the UI thread, so TryRefreshImage picks
+                    // the visible images there.
+                    if (images.Count > 0 && queue.Count > 1)
                     {
                         // The Image controls belong to the UI thread, so the refresh runs through
                         // the dispatcher. Each failed refresh adds one, and 15 failures end this
@@ -257,10 +258,10 @@ namespace MManager.Common
                 else
                 {
                     // 耗时过长，按照新的帧率读取相应的帧数
-                    sTick = interval % period;
+                    sTick = interval / period;
                     // This catches up on frames after a slow poll. sTick is post-decremented, so
-                    // it runs remainder+1 times. With period 40 and interval 95, sTick is 15 and
-                    // 16 frames are read.
+                    // it runs quotient+1 times. With period 40 and interval 95, sTick is 2 and
+                    // 3 frames are read.
                     while (!closing && sTick-- >= 0)
                     {
                         state = TryPollOneFrame();
@@ -306,10 +307,8 @@ namespace MManager.Common
                     queue.Enqueue(frm);
                     
                     // 队列已满，移除最旧的帧
-                    if (queue.Count >= BUFFER_SIZE)
+                    if (queue.Count > BUFFER_SIZE)
                     {
-                        // Enqueueing before the size check means the queue holds at most
-                        // BUFFER_SIZE-1 (47) frames.
                         queue.Dequeue(); // throw away the oldest one
                     }
                 }
@@ -379,6 +378,7 @@ namespace MManager.Common
                 // OnLoad decodes the whole stream during EndInit, so the bitmap stays valid after
                 // the using block disposes the MemoryStream.
                 bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                ms.Position = 0;
                 bitmap.StreamSource = ms;
                 bitmap.EndInit();
                 return bitmap;
