@@ -185,7 +185,7 @@ public sealed class Station : IDisposable
 
             case "/DB/List":
                 string table = a["type"].EndsWith('V') ? a["type"][..^1] : a["type"];
-                return Table(table).ToJsonString();
+                return a["type"] == "EthernetDeviceV" ? Json(Devices()) : Table(table).ToJsonString();
             case "/DB/Append":
                 var row = Decode(a["data"]);
                 var rows = Table(a["type"]);
@@ -303,9 +303,22 @@ public sealed class Station : IDisposable
             .Select(r => (Id(r, "camera_id"), Id(r, "timeout"))).ToList();
     }
 
+    /// <summary>
+    /// The Ethernet devices as the station's view reads them: type_code and type_name come from the
+    /// Dictionary row of type_id (its name and display_name).
+    /// </summary>
+    private IEnumerable<JsonObject> Devices() => Table("EthernetDevice").OfType<JsonObject>().Select(d =>
+    {
+        var device = d.DeepClone().AsObject();
+        var type = Row("Dictionary", Id(d, "type_id"));
+        device["type_code"] = type?["name"]?.DeepClone();
+        device["type_name"] = type?["display_name"]?.DeepClone();
+        return device;
+    });
+
     /// <summary>Cameras are the Ethernet devices of a camera type; settings holds their setting.</summary>
     private IEnumerable<JsonObject> Cameras() =>
-        Table("EthernetDevice").OfType<JsonObject>().Where(d => ((string?)d["type_code"])?.StartsWith("Cam_") == true);
+        Devices().Where(d => ((string?)d["type_code"])?.StartsWith("Cam_") == true);
 
     private JsonObject? Camera(long cid) => Cameras().FirstOrDefault(c => Id(c) == cid);
 

@@ -86,9 +86,11 @@ namespace MManager.Pages.Surveillance.Pages {
             // less.
             if (int.TryParse((sender as Button)?.CommandParameter?.ToString() ?? "-1", out int cid) && cid >0) {
                 Dispatcher.BeginInvoke(async () => await CloseDetectingVideo());
-                // Changing the selection raises SelectionChanged, which displays the camera; only
-                // an already selected camera needs an explicit display here.
+                // Changing the selection raises SelectionChanged, which displays the camera's
+                // detection stream once it is marked detecting; only an already selected camera
+                // needs an explicit display here.
                 if (!cid.Equals(listView.SelectedValue)) {
+                    ChangeState(cid, true);
                     // 选中相应摄像头
                     listView.SelectedValue = cid;
                 } else {
