@@ -27,12 +27,12 @@ public class JobTests
     {
         using var station = new StandIn();
         var db = station.Intf<DBInterface>();
-        var added = new EthernetDeviceVModel { name = "测试设备", type_id = 2, ip = "localhost", port = 80, settings = "{\"ports\":[0]}", remark = "a+b/c=" };
+        var added = new EthernetDeviceVModel { name = "测试设备", type_id = 2, ip = "localhost", port = 80, settings = "{\"ports\":[0]}", remark = "a+b/c=~~~???" };
 
         Assert.True(await db.Append(EntityConvertor.Convert<EthernetDevice>(added)!, true));
         var row = (await db.List<EthernetDeviceV>()).Single(d => d.name == "测试设备");
         var edited = EntityConvertor.Convert<EthernetDeviceVModel>(row)!;
-        Assert.Equal((80L, "{\"ports\":[0]}", "a+b/c="), (edited.port, edited.settings, edited.remark));
+        Assert.Equal((80L, "{\"ports\":[0]}", "a+b/c=~~~???"), (edited.port, edited.settings, edited.remark));
         edited.ip = "127.0.0.1";
         Assert.True(await db.Update(EntityConvertor.Convert<EthernetDevice>(edited)!, true));
         Assert.Equal("127.0.0.1", (await db.List<EthernetDeviceV>()).Single(d => d.id == row.id).ip);

@@ -46,13 +46,17 @@ public class RuleTests
     }
 
     [Fact]
-    public void PacketWithBadCrcIsNotDelivered()
+    public void PacketWithBadCrcIsDroppedAndThoseAfterItAreDelivered()
     {
         var packet = Station.Packet("task_begin:1");
         packet[^1] ^= 0xFF;
+        var next = Station.Packet("task_end:1");
 
         Assert.False(Read(packet, 0, packet.Length));
         Assert.Empty(delivered);
+        Assert.True(Read(next, 0, next.Length));
+        Assert.Equal(new[] { "task_end:1" }, delivered);
+        Assert.Equal(0, cache.Used);
     }
 
     [Fact]
@@ -66,6 +70,16 @@ public class RuleTests
         var refused = station.Intf<ElevatorInterface>();
         Assert.Empty(await refused.List());
         Assert.Contains("401", refused.message);
+    }
+
+    [Fact]
+    public async Task DisposingOneCallerLeavesTheOthersWorking()
+    {
+        using var station = new StandIn();
+        var elevators = station.Intf<ElevatorInterface>();
+
+        new HttpMethodCaller($"http://localhost:{station.Port}").Dispose();
+        Assert.Equal(2, (await elevators.List()).Count);
     }
 
     [Fact]

@@ -69,7 +69,11 @@ namespace MManager.Remote
                     {
                         int crc1 = (cache.Buffer[i + 6 + len] << 8) | cache.Buffer[i + 6 + len + 1];
                         ushort crc2 = CRC16(cache.Buffer, i + 6, i + 6 + len);
-                        return crc1 == crc2;
+                        if (crc1 == crc2) return true;
+                        // A packet whose checksum fails is dropped, and the search goes on at the
+                        // bytes that followed it, so the packets after it are still read.
+                        cache -= (i, length);
+                        i--;
                     }
                 }
             }

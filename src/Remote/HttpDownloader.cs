@@ -17,8 +17,11 @@ namespace MManager.Remote
                 if ((new FileInfo(savePath + "~.download")).Length > 0)
                 {
                     File.Move(savePath + "~.download", savePath, true);
+                    return true;
                 }
-                return true;
+                // An empty body is no download: the earlier copy stays and the next source is tried.
+                File.Delete(savePath + "~.download");
+                return false;
             }
             catch (Exception)
             {

@@ -5,7 +5,9 @@ namespace MManager.Remote
     internal class HttpMethodCaller : IDisposable
     {
         public readonly string baseUrl = "";
-        private static HttpClient client = new HttpClient();
+        // Each caller has its own client, so disposing one caller leaves the others working and
+        // the token header of one is never changed under another's requests.
+        private readonly HttpClient client = new HttpClient();
 
         private int hour = -1;
 

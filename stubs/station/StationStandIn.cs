@@ -109,8 +109,8 @@ public sealed class Station : IDisposable
         Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(token + DateTime.Now.ToString("yyMMddHH")))).ToLowerInvariant()[..12];
 
     /// <summary>
-    /// The client sends the same key=value&amp;... text in the query and the body, with no escaping,
-    /// so it is split as it stands (a base64 value keeps its '+' and '=').
+    /// The client sends the same key=value&amp;... text in the query and the body; each value is
+    /// URL-decoded as a web server decodes a form, so an unescaped '+' would become a space.
     /// </summary>
     private static Dictionary<string, string> Args(HttpListenerRequest req)
     {
@@ -119,7 +119,7 @@ public sealed class Station : IDisposable
         foreach (var pair in text.Split('&', StringSplitOptions.RemoveEmptyEntries))
         {
             var kv = pair.Split('=', 2);
-            args[kv[0]] = kv.Length > 1 ? kv[1] : "";
+            args[kv[0]] = kv.Length > 1 ? WebUtility.UrlDecode(kv[1]) : "";
         }
         return args;
     }

@@ -18,7 +18,7 @@ namespace MManager.Remote.StationInterfaces
             long id = GetID<T>(obj);
             string type = typeof(T).Name;
             string data = GetJson<T>(obj, ignoreNull);
-            data = MShared.Common.Security.Base64Encode(data);
+            data = Uri.EscapeDataString(MShared.Common.Security.Base64Encode(data));
 
             HttpMethodResult rst = await Post("/DB/Update", $"type={type}&id={id}&data={data}");
             return rst.Succeed && bool.Parse(rst.Data);
@@ -28,7 +28,7 @@ namespace MManager.Remote.StationInterfaces
         {
             string type = typeof(T).Name;
             string data = GetJson<T>(obj, ignoreNull);
-            data = MShared.Common.Security.Base64Encode(data);
+            data = Uri.EscapeDataString(MShared.Common.Security.Base64Encode(data));
 
             HttpMethodResult rst = await Post("/DB/Append", "type=" + type + "&data=" + data);
             return rst.Succeed && bool.Parse(rst.Data);
@@ -49,7 +49,9 @@ namespace MManager.Remote.StationInterfaces
         private string GetJson<T>(T obj, bool ignoreNull)
         {
             string json = JsonSerializer.Serialize(obj);
-            return ignoreNull ? new Regex("\\\"\\w+\\\"\\s*:\\s*null,").Replace(json, "") : json;
+            // A null property is dropped with the comma after it, or with the comma before it when it
+            // comes last.
+            return ignoreNull ? new Regex("\\\"\\w+\\\"\\s*:\\s*null,|,?\\s*\\\"\\w+\\\"\\s*:\\s*null(?=\\s*})").Replace(json, "") : json;
         }
     }
 }
