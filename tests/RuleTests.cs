@@ -1,5 +1,7 @@
+using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
+using MManager.Common;
 using MManager.Remote;
 using MManager.Remote.StationInterfaces;
 using MShared.Common;
@@ -57,6 +59,41 @@ public class RuleTests
         Assert.True(Read(next, 0, next.Length));
         Assert.Equal(new[] { "task_end:1" }, delivered);
         Assert.Equal(0, cache.Used);
+    }
+
+    [Fact]
+    public async Task ListenerOutlivesAResetClientAndStopsAndStartsAgain()
+    {
+        int port = StandIn.FreePort();
+        var states = new BlockingCollection<string>();
+        receiver.Addhandler(2, (hid, data) => states.Add(data));
+        var listener = new NetListener(port, receiver.Receive);
+        async Task Send(string text)
+        {
+            using var tcp = new TcpClient();
+            await tcp.ConnectAsync(IPAddress.Loopback, port);
+            await tcp.GetStream().WriteAsync(Station.Packet(text));
+        }
+
+        listener.Start();
+        listener.Start();
+        // Closed with a zero linger time, the socket resets the connection.
+        using (var reset = new Socket(SocketType.Stream, ProtocolType.Tcp) { LingerState = new LingerOption(true, 0) })
+        {
+            await reset.ConnectAsync(IPAddress.Loopback, port);
+            await reset.SendAsync(new byte[] { 1 });
+        }
+        await Send("task_begin:1");
+        Assert.True(states.TryTake(out var first, TimeSpan.FromSeconds(5)));
+        Assert.Equal("task_begin:1", first);
+
+        listener.Stop();
+        await Assert.ThrowsAsync<SocketException>(() => new TcpClient().ConnectAsync(IPAddress.Loopback, port));
+        listener.Start();
+        await Send("task_end:1");
+        Assert.True(states.TryTake(out var second, TimeSpan.FromSeconds(5)));
+        Assert.Equal("task_end:1", second);
+        listener.Stop();
     }
 
     [Fact]

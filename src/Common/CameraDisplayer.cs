@@ -37,16 +37,21 @@ namespace MManager.Common
             Logger.Info(this, $"Reload({station.IP})");
             cameras = await intf.List(null);
             // The async lambda runs as async void: Reload returns once the list is fetched, and
-            // the stream requests finish later with any exception going unobserved.
+            // the stream requests finish later, so an exception is logged here, where it is thrown,
+            // instead of reaching the dispatcher.
             cameras.ForEach(async c => {
-                bool redir = c.setting.ports[0] > 0;
-                // A null station IP becomes an empty string, which then appears empty in the host
-                // part of the stream URL.
-                var dsplr = new CameraDisplayer(station.IP ?? "", c, FPS);
-                displayers.Add(dsplr);
+                try {
+                    bool redir = c.setting.ports[0] > 0;
+                    // A null station IP becomes an empty string, which then appears empty in the host
+                    // part of the stream URL.
+                    var dsplr = new CameraDisplayer(station.IP ?? "", c, FPS);
+                    displayers.Add(dsplr);
 
-                bool allowed = await Request(intf, station, c, CameraDisplayer.StreamType.Sub);
-                Logger.Info(this, $"dsplr_{c.id} loaded={allowed}.");
+                    bool allowed = await Request(intf, station, c, CameraDisplayer.StreamType.Sub);
+                    Logger.Info(this, $"dsplr_{c.id} loaded={allowed}.");
+                } catch (Exception ex) {
+                    Logger.Error(this, ex);
+                }
             });
         }
         public void Close(int cid) => displayers.Find(c => c.CID == cid)?.Close();
@@ -132,6 +137,9 @@ namespace MManager.Common
                 } else if (type == StreamType.Third && cam.setting.stream3 != true) {
                     type = StreamType.Sub;
                 }
+                // Recorded before opening: an OnOpened handler that calls Display then finds this
+                // stream, instead of opening it once more from inside the open.
+                streamType = type;
                 var rst = next.Open(GetUrl(stationIP, cam, type));
                 // A failed open records None, so the next Display tries again instead of treating
                 // the stream as live.
@@ -147,13 +155,17 @@ namespace MManager.Common
         public bool Pause() => displayers.Peek().Pause();
         public bool Display(int? fps = null) => Open(streamType) && displayers.Peek().Display(fps);
         public bool Display(StreamType type, int? fps = null) => Open(type) && displayers.Peek().Display(fps);
-        public void Close() => displayers.Peek().Close();
+        /// <summary>A closed camera records None, so the next Display opens it again.</summary>
+        public void Close() {
+            displayers.Peek().Close();
+            streamType = StreamType.None;
+        }
         public int CID => this.cam.id;
         public int FPS => displayers.Peek().FPS;
         public bool Displaying => displayers.Peek().Displaying;
         /// <summary>
-        /// Handlers go onto the current player only; after Open swaps in a clone they are reached
-        /// only if Clone carries them over.
+        /// Handlers go onto the current player; Clone carries them over to the player that Open
+        /// swaps in.
         /// </summary>
         public event Action<int> OnOpened {
             add { displayers.Peek().OnOpened += value; }

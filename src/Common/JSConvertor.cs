@@ -1,5 +1,6 @@
 using Microsoft.ClearScript.V8;
 using System;
+using System.Globalization;
 using System.Text.Json;
 using System.Windows.Data;
 
@@ -22,14 +23,15 @@ namespace MManager.Common
         }
         private object? Convert(string expr, object? value, Type? valueType, Type targetType) {
             // Turns the value into a JavaScript literal: strings are JSON-quoted, bools become
-            // true/false, numbers and chars are written as they print, dates become a Date built
-            // from a formatted text, and any other type is JSON-serialized.
+            // true/false, numbers are written with '.' decimals whatever the culture, dates become a
+            // Date built from a formatted text, and any other type, chars among them, is
+            // JSON-serialized.
             var jsValue = value?.ToString() switch {
                 null => "''",
                 string _ when valueType == typeof(string) => JsonSerializer.Serialize(value?.ToString()),
                 string _ when valueType == typeof(bool) => bool.Parse(value?.ToString()) ? "true" : "false",
-                string _ when valueType == typeof(int) || valueType == typeof(long) || valueType == typeof(float) || valueType == typeof(double) || valueType == typeof(short) || valueType == typeof(char) || valueType == typeof(byte) => value?.ToString() ?? "",
-                string _ when valueType == typeof(DateTime) => $"new Date('{((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss.fff")}')",
+                string _ when valueType == typeof(int) || valueType == typeof(long) || valueType == typeof(float) || valueType == typeof(double) || valueType == typeof(short) || valueType == typeof(byte) => System.Convert.ToString(value, CultureInfo.InvariantCulture) ?? "",
+                string _ when valueType == typeof(DateTime) => $"new Date('{((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)}')",
                 _ => JsonSerializer.Serialize(value)     //各种复杂结构类型
             };
             // A new V8 engine is created and disposed on every conversion, so no state leaks

@@ -73,14 +73,16 @@ namespace MManager.Common
         }
 
         /// <summary>
-        /// Copies only the id, fps, attached images and url. The capture, queue and threads are not
-        /// shared, so the clone starts closed and needs Open before it shows anything.
+        /// Copies only the id, fps, attached images, url and OnOpened handlers. The capture, queue
+        /// and threads are not shared, so the clone starts closed and needs Open before it shows
+        /// anything.
         /// </summary>
         public static MediaDisplayer Clone(MediaDisplayer dsplr)
         {
             var displayer = new MediaDisplayer(dsplr.ID, dsplr.FPS);
             dsplr.images.ForEach(img => displayer.images.Add(img));
             displayer.url = dsplr.url;
+            displayer.OnOpened = dsplr.OnOpened;
             return displayer;
         }
 
@@ -120,6 +122,10 @@ namespace MManager.Common
 
                     thread1 = new Thread(StartDisplaying);
                     thread1.Start();
+                }
+                else
+                {
+                    this.capture?.Dispose();  // 打开失败，释放捕获对象
                 }
             }
 
@@ -277,6 +283,11 @@ namespace MManager.Common
 
             // 关闭视频捕获对象
             capture?.Release();
+            lock (locker)
+            {
+                while (queue.Count > 0)
+                    queue.Dequeue().Dispose();  // 释放队列中剩余的帧
+            }
             Logger.Info(this, $"Retrieving() dsplr_{id} closed. errCount={errCount}");
         }
 
@@ -309,11 +320,12 @@ namespace MManager.Common
                     // 队列已满，移除最旧的帧
                     if (queue.Count > BUFFER_SIZE)
                     {
-                        queue.Dequeue(); // throw away the oldest one
+                        queue.Dequeue().Dispose(); // throw away the oldest one
                     }
                 }
                 return true;
             }
+            frm?.Dispose();
             return false;
         }
 
@@ -351,6 +363,7 @@ namespace MManager.Common
                 // Each visible image gets its own bitmap converted from the same cloned frame.
                 images.FindAll(img => img.Visibility == Visibility.Visible) // 可见的摄像头才显示画面
                 .ForEach(img => img.Source = ToBitmapImage(ref frm)); // 刷新摄像头画面
+                frm.Dispose();
                 return true;
             }
             catch (Exception ex)
@@ -367,7 +380,7 @@ namespace MManager.Common
         /// <returns>WPF 兼容的位图图像</returns>
         private static BitmapImage ToBitmapImage(ref Mat frm)
         {
-            var img = BitmapConverter.ToBitmap(frm);
+            using var img = BitmapConverter.ToBitmap(frm);
 
             using (var ms = new MemoryStream())
             {

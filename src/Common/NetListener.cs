@@ -15,7 +15,10 @@ namespace MManager.Common
     public class NetListener
     {
         /// <summary>服务器 Socket 对象，监听指定端口的连接</summary>
-        readonly Socket server;
+        Socket server;
+
+        /// <summary>监听端口，Stop 关闭 Socket 后 Start 在此端口重新监听</summary>
+        readonly int port;
 
         /// <summary>消息接收回调委托，用于处理接收到的数据</summary>
         readonly Receiver receiver;
@@ -35,6 +38,7 @@ namespace MManager.Common
         public NetListener(int port, Receiver receiver)
         {
             this.receiver = receiver;
+            this.port = port;
             server = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);  // 创建 TCP Socket
             server.Bind(new IPEndPoint(IPAddress.Parse("0.0.0.0"), port));  // 绑定到所有网卡上的指定端口
             // Up to 8 pending connections wait in the backlog while one client is being served.
@@ -47,17 +51,25 @@ namespace MManager.Common
         /// </summary>
         public void Start()
         {
+            // A second Start while listening does nothing. After Stop has closed the socket, a new
+            // one is bound to the same port, as the constructor binds it.
+            if (!stoping) return;
             stoping = false;
-            // The thread is created only once. Listening clears it after the server socket closes.
-            if (thread == null) 
-                thread = new Thread(Listening);
-            thread?.Start();
+            if (server.SafeHandle.IsClosed)
+                server = new NetListener(port, receiver).server;
+            thread = new Thread(Listening);
+            thread.Start();
         }
 
         /// <summary>
         /// 停止网络监听服务
         /// </summary>
-        public void Stop() => stoping = true;
+        public void Stop()
+        {
+            stoping = true;
+            // Closing the socket ends a pending accept at once and frees the port.
+            server.Close();
+        }
 
         /// <summary>
         /// 尝试连接指定 IP 和端口
@@ -67,7 +79,7 @@ namespace MManager.Common
         {
             try
             {
-                TcpClient tcp = new TcpClient();
+                using TcpClient tcp = new TcpClient();
                 await tcp.ConnectAsync(ip, port);
                 // Any failure to connect, including an invalid address, yields false.
                 tcp.Close();
@@ -83,20 +95,37 @@ namespace MManager.Common
         private async void Listening()
         {
             byte[] bytes = new byte[1024];
+            // This loop keeps to the socket it started on, which a later Start may replace.
+            var socket = server;
             while (!stoping)
             {
                 // Listening is async void, so the started thread returns at the first await and
                 // the loop continues wherever the await resumes. Exceptions here never reach
-                // Start.
-                var client = await server.AcceptAsync();  // 异步等待新连接
+                // Start, so the ones that Stop or a client cause are caught here.
+                Socket client;
+                try
+                {
+                    client = await socket.AcceptAsync();  // 异步等待新连接
+                }
+                catch (Exception) when (socket.SafeHandle.IsClosed)
+                {
+                    break;  // Stop closed the socket
+                }
                 // Clients are served one at a time, and the next accept waits until this client
                 // sends nothing more.
-                ReceiveOne(client, bytes);
+                try
+                {
+                    ReceiveOne(client, bytes);
+                }
+                catch (SocketException e)
+                {
+                    Logger.Error(this, e);  // e.g. the client reset the connection
+                }
                 client.Close();
                 Thread.Sleep(10);
             }
 
-            server.Close();  // 关闭服务器 Socket
+            socket.Close();  // 关闭服务器 Socket
             thread = null;   // 清除线程引用
         }
 

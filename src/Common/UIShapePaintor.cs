@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -76,7 +77,8 @@ internal class UIShapePaintor
     {
         var rect = GetRect(from, to);
         // 矩形路径定义：起点(0,0) -> (X,0) -> (X,Y) -> (0,Y) -> 起点
-        var geoData = string.Format("M 0,0 L{0},0 {0},{1} 0,{1}Z", rect.Width, rect.Height);
+        // The path text takes '.' decimals whatever the user's culture, as the geometry parser reads it.
+        var geoData = string.Format(CultureInfo.InvariantCulture, "M 0,0 L{0},0 {0},{1} 0,{1}Z", rect.Width, rect.Height);
         path.Data = (Geometry)TypeDescriptor.GetConverter(typeof(Geometry)).ConvertFrom(geoData);
         Canvas.SetLeft(path, rect.Location.X);
         Canvas.SetTop(path, rect.Location.Y);
@@ -92,7 +94,7 @@ internal class UIShapePaintor
     {
         var rect = GetRect(from, to);
         // 椭圆路径：从(0,a)出发，画弧到(0,b)，用弧命令 A
-        var geoData = string.Format("M 0,{0:F1} A{1:F1},{0:F1} 0 1 1 0,{2:F1}Z", 
+        var geoData = string.Format(CultureInfo.InvariantCulture, "M 0,{0:F1} A{1:F1},{0:F1} 0 1 1 0,{2:F1}Z", 
             rect.Height / 2d, rect.Width / 2d, rect.Height / 2d + 1d);
         path.Data = (Geometry)TypeDescriptor.GetConverter(typeof(Geometry)).ConvertFrom(geoData);
         Canvas.SetLeft(path, rect.Location.X);
