@@ -12,6 +12,9 @@ namespace MManager
     {
         System.Windows.Threading.DispatcherTimer timer;
 
+        /// <summary>True while the timer moves the slider, so that move seeks nothing.</summary>
+        bool ticking = false;
+
         public HistoryVideoWindow()
         {
             InitializeComponent();
@@ -31,7 +34,8 @@ namespace MManager
 
         private void Window_Closed(object sender, EventArgs e)
         {
-            // Clearing Source releases the media file when the window closes.
+            // Clearing Source releases the media file when the window closes; the timer stops with it.
+            timer?.Stop();
             media.Source = null;
         }
 
@@ -56,6 +60,7 @@ namespace MManager
             // seconds, e.g. 0 to 90 for a 90-second clip.
             sldPosition.Maximum = media.NaturalDuration.TimeSpan.TotalSeconds;
 
+            timer?.Stop();  // one timer for the media that opened last
             timer = new System.Windows.Threading.DispatcherTimer();
             // The slider follows the playback position at one-second steps.
             timer.Interval = TimeSpan.FromSeconds(1);
@@ -66,12 +71,15 @@ namespace MManager
 
         private void timer_Tick(object sender, EventArgs e)
         {
+            ticking = true;
             sldPosition.Value = media.Position.TotalSeconds;
+            ticking = false;
         }
 
         private void sldPosition_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            media.Position = TimeSpan.FromSeconds(sldPosition.Value);
+            if (!ticking)
+                media.Position = TimeSpan.FromSeconds(sldPosition.Value);
         }
     }
 }

@@ -176,7 +176,7 @@ public partial class PlanImageControl : UserControl
 
     private void ChangePlanImage(string path)
     {
-        var bmp = new BitmapImage(new Uri(path, UriKind.Absolute));
+        var bmp = UIHelper.LoadImage(path);
         imgPlan.Source = bmp;
 
         // Alpha 240 of 255 leaves the backgrounds slightly see-through while matching the plan's

@@ -141,15 +141,18 @@ namespace MManager.Pages.Surveillance.Pages {
         }
 
         async Task CloseDetectingVideo() {
+            // The displayer is taken before the station call: a display queued meanwhile may put a
+            // new one in the field, and that one stays open.
+            var closing = displayer;
             // -1 with no displayer skips the station call but still runs the local cleanup.
-            int cid = displayer?.ID ?? -1;
+            int cid = closing?.ID ?? -1;
             if (cid > 0) {
                 bool stopped = await win!.Intf<CameraInterface>().StopDetecting(cid);
                 // The flag is cleared whatever StopDetecting returns.
                 ChangeState(cid, false);
             }
-            displayer?.DetachAll();
-            displayer?.Close();
+            closing?.DetachAll();
+            closing?.Close();
         }
     }
 }

@@ -55,6 +55,9 @@ namespace MManager.Pages.Surveillance.Pages
             Dispatcher.BeginInvoke(async () =>
             {
                 result = await win.Intf<CruiseTaskInterface>().Run(tid);
+                // A task that did not start sends no task_end, so its handler goes here.
+                if (!result)
+                    win.receiver.RemoveHandler(id);
             });
         }
 

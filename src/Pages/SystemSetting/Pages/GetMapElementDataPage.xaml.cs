@@ -66,7 +66,7 @@ namespace MManager.Pages.SystemSetting.Pages
             // The plan is read from a per-station folder under the received-data directory; with
             // no station the name segment is empty.
             string url = Config.ReceivedDataDir + "/" + win?.station?.Name + "/Plan.jpg";
-            return File.Exists(url) ? new BitmapImage(new Uri(url, UriKind.Absolute)) : null;
+            return File.Exists(url) ? UIHelper.LoadImage(url) : null;
         }
 
         #region Mouse
@@ -116,8 +116,9 @@ namespace MManager.Pages.SystemSetting.Pages
             if (sender is Canvas && drawing && shape is not null && e.LeftButton == MouseButtonState.Pressed)
             {
                 Point eP = e.GetPosition(cvBackground);
-                // The preview keeps its left/top at the start point and takes only the absolute
-                // drag distance as its size.
+                // The preview covers the rectangle that GetRect captures, whichever way the drag goes.
+                Canvas.SetLeft(shape, Math.Min(eP.X, beginPos.X));
+                Canvas.SetTop(shape, Math.Min(eP.Y, beginPos.Y));
                 shape?.SetValue(WidthProperty, Math.Abs(eP.X - beginPos.X));
                 shape?.SetValue(HeightProperty, Math.Abs(eP.Y - beginPos.Y));
             }

@@ -100,21 +100,23 @@ namespace MManager.Pages.TaskManagement.UserControls
         }
 
         bool pressing = false;
+        Task<bool> starting = Task.FromResult(false);
 
         private void btnPTZ_MouseDown(object sender, MouseButtonEventArgs e)
         {
             string code = (code = (sender as Button)?.CommandParameter.ToString()) is null ? "" : code;
-            // The flag records whether the start call succeeded, so MouseLeave only sends a stop
-            // for a movement that actually began.
-            Dispatcher.BeginInvoke(async () => { return pressing = await win.Intf<PTZCameraInterface>().ControlStart(cameraId, code); });            
+            // The flag is set while the button is held and stays only if the start call succeeded,
+            // so MouseLeave only sends a stop for a movement that began and was not yet released.
+            pressing = true;
+            Dispatcher.BeginInvoke(async () => { return pressing = await (starting = win.Intf<PTZCameraInterface>().ControlStart(cameraId, code)) && pressing; });
         }
         private void btnPTZ_MouseUp(object sender, MouseButtonEventArgs e)
         {
             string code = (code = (sender as Button)?.CommandParameter.ToString()) is null ? "" : code;
             // Cleared before the stop is queued, so a following MouseLeave does not send a second
-            // stop.
+            // stop. The stop waits for the start call, so it never reaches the camera first.
             pressing = false;
-            Dispatcher.BeginInvoke(async () => await win.Intf<PTZCameraInterface>().ControlStop(cameraId, code)); //松开
+            Dispatcher.BeginInvoke(async () => { await starting; await win.Intf<PTZCameraInterface>().ControlStop(cameraId, code); }); //松开
         }
         private void btnPTZ_MouseLeave(object sender, MouseEventArgs e)
         {
