@@ -47,7 +47,7 @@ public class JobTests
         using var station = new StandIn();
         var receiver = new CruiseStateReceiver();
         var states = new BlockingCollection<string>();
-        receiver.Addhandler(Environment.TickCount, (hid, data) => states.Add(data));
+        receiver.AddHandler(Environment.TickCount, (hid, data) => states.Add(data));
         var listener = new NetListener(station.ClientPort, receiver.Receive);
         listener.Start();
 

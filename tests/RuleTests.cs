@@ -18,7 +18,7 @@ public class RuleTests
     private readonly List<string> delivered = new();
     private Cache cache = new(1024);
 
-    public RuleTests() => receiver.Addhandler(1, (hid, data) => delivered.Add(data));
+    public RuleTests() => receiver.AddHandler(1, (hid, data) => delivered.Add(data));
 
     private bool Read(byte[] bytes, int offset, int count)
     {
@@ -66,7 +66,7 @@ public class RuleTests
     {
         int port = StandIn.FreePort();
         var states = new BlockingCollection<string>();
-        receiver.Addhandler(2, (hid, data) => states.Add(data));
+        receiver.AddHandler(2, (hid, data) => states.Add(data));
         var listener = new NetListener(port, receiver.Receive);
         async Task Send(string text)
         {

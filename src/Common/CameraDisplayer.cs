@@ -24,7 +24,7 @@ namespace MManager.Common
         /// frames per second.
         /// </summary>
         private const int FPS = 5;
-        public List<CameraDisplayer> Diplayers => displayers;
+        public List<CameraDisplayer> Displayers => displayers;
         public List<Camera> Cameras => cameras;
         public CameraCollectionDisplayer(CameraInterface intf) {
             this.intf = intf;

@@ -30,7 +30,7 @@ namespace MManager.Common
         public Cache cache = new Cache(1024);
 
         /// <summary>停止标志，true 表示服务已停止</summary>
-        bool stoping = true;
+        bool stopping = true;
 
         /// <summary>
         /// 指定端口的网络监听器构造函数
@@ -53,8 +53,8 @@ namespace MManager.Common
         {
             // A second Start while listening does nothing. After Stop has closed the socket, a new
             // one is bound to the same port, as the constructor binds it.
-            if (!stoping) return;
-            stoping = false;
+            if (!stopping) return;
+            stopping = false;
             if (server.SafeHandle.IsClosed)
                 server = new NetListener(port, receiver).server;
             thread = new Thread(Listening);
@@ -66,7 +66,7 @@ namespace MManager.Common
         /// </summary>
         public void Stop()
         {
-            stoping = true;
+            stopping = true;
             // Closing the socket ends a pending accept at once and frees the port.
             server.Close();
         }
@@ -97,7 +97,7 @@ namespace MManager.Common
             byte[] bytes = new byte[1024];
             // This loop keeps to the socket it started on, which a later Start may replace.
             var socket = server;
-            while (!stoping)
+            while (!stopping)
             {
                 // Listening is async void, so the started thread returns at the first await and
                 // the loop continues wherever the await resumes. Exceptions here never reach

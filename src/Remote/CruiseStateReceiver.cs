@@ -15,7 +15,7 @@ namespace MManager.Remote
             Array.Reverse(header);
         }
 
-        public void Addhandler(int hid, DataHandler handler) => handlers[hid] = handler;
+        public void AddHandler(int hid, DataHandler handler) => handlers[hid] = handler;
 
         public bool RemoveHandler(int hid) => handlers.Remove(hid);
 

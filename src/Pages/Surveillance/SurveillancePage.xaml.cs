@@ -30,7 +30,7 @@ namespace MManager.Pages.Surveillance {
 
             // Every displayer's OnOpened is routed here; UnloadAll removes the same handler, so
             // LoadAll and UnloadAll must stay paired or handlers pile up.
-            win?.displayer.Diplayers.ForEach(p => p.OnOpened += OnMediaStreamOpened);
+            win?.displayer.Displayers.ForEach(p => p.OnOpened += OnMediaStreamOpened);
             // Loads are queued on the dispatcher so LoadAll returns before any child page has
             // fetched its data.
             Dispatcher.BeginInvoke(realtimeVideoPage.Load);
@@ -40,7 +40,7 @@ namespace MManager.Pages.Surveillance {
         }
 
         public void UnloadAll() {
-            win?.displayer.Diplayers.ForEach(p => p.OnOpened -= OnMediaStreamOpened);
+            win?.displayer.Displayers.ForEach(p => p.OnOpened -= OnMediaStreamOpened);
             realtimeVideoPage?.Unload();
         }
 

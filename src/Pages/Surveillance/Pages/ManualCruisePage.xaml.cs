@@ -46,7 +46,7 @@ namespace MManager.Pages.Surveillance.Pages
             int id = Environment.TickCount;
             // The handler is keyed by the current tick count; HandleTaskEnd removes it again by
             // the id the receiver passes back.
-            win.receiver.Addhandler(id, CruiseStateHandler);
+            win.receiver.AddHandler(id, CruiseStateHandler);
 
             // Throws if nothing is selected; the Run button is only enabled while the selection
             // index is at least 0.

@@ -28,7 +28,7 @@ namespace MManager.Pages.Surveillance.Pages
             Logger.Info(this, "Create displayer begin.");
             // One hidden panel per camera is built up front; paging later only toggles visibility,
             // so names like pnl_{id} must stay unique.
-            win.displayer.Cameras.ForEach(c => CreateOneDislayer(c));
+            win.displayer.Cameras.ForEach(c => CreateOneDisplayer(c));
             Logger.Info(this, "Create displayer end.");
 
             ChangeAllVideoSize();
@@ -71,7 +71,7 @@ namespace MManager.Pages.Surveillance.Pages
         {
             // Only a frame for a camera on the current page (visible image) is started when its
             // stream opens.
-            Image? img = UIHelper.FindOneChild<Image>(pnlVidoes, $"img_{cid}");
+            Image? img = UIHelper.FindOneChild<Image>(pnlVideos, $"img_{cid}");
             if (img != null && img.Visibility == Visibility.Visible)
             {
                 bool b = win.displayer.Display(cid);
@@ -103,7 +103,7 @@ namespace MManager.Pages.Surveillance.Pages
 
         private void Video_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            // The camera id is recovered from the button name "btn_{id}" set in CreateOneDislayer.
+            // The camera id is recovered from the button name "btn_{id}" set in CreateOneDisplayer.
             if(int.TryParse((sender as Button)?.Name.Replace("btn_", ""),out int cid))
             {
                 Dispatcher.BeginInvoke(async () => await win.ShowRealtimeVideoWindow(cid));
@@ -141,8 +141,8 @@ namespace MManager.Pages.Surveillance.Pages
             win.displayer.Cameras.ForEach(c => win.displayer.Pause(c.id));
 
             //  (1) 先设置所有视频和区域框不可见
-            UIHelper.FindAllChild<StackPanel>(pnlVidoes).ForEach(pnl => pnl.Visibility = Visibility.Collapsed);
-            UIHelper.FindAllChild<Image>(pnlVidoes).ForEach(img => img.Visibility = Visibility.Collapsed);
+            UIHelper.FindAllChild<StackPanel>(pnlVideos).ForEach(pnl => pnl.Visibility = Visibility.Collapsed);
+            UIHelper.FindAllChild<Image>(pnlVideos).ForEach(img => img.Visibility = Visibility.Collapsed);
 
             //  (2) 等一会儿
             Thread.Sleep(200);
@@ -164,11 +164,11 @@ namespace MManager.Pages.Surveillance.Pages
         {
             Logger.Info(this, $"ShowOneCamera({cam.id}) begin");
 
-            StackPanel? pnlVideo = UIHelper.FindOneChild<StackPanel>(pnlVidoes, $"pnl_{cam.id}");
+            StackPanel? pnlVideo = UIHelper.FindOneChild<StackPanel>(pnlVideos, $"pnl_{cam.id}");
             pnlVideo?.SetValue(UIElement.VisibilityProperty, Visibility.Visible);
 
             Button? btnVideo = pnlVideo == null ? null : UIHelper.FindOneChild<Button>(pnlVideo, $"btn_{cam.id}");
-            // The button's content is the Image created in CreateOneDislayer.
+            // The button's content is the Image created in CreateOneDisplayer.
             Image? imgVideo = btnVideo == null ? null : (Image?)btnVideo.Content;
             imgVideo?.SetValue(UIElement.VisibilityProperty, Visibility.Visible);
 
@@ -177,7 +177,7 @@ namespace MManager.Pages.Surveillance.Pages
             Logger.Info(this, $"ShowOneCamera({cam.id}) end");
         }
 
-        private void CreateOneDislayer(Camera cam)
+        private void CreateOneDisplayer(Camera cam)
         {
             StackPanel pnl = new StackPanel()
             {
@@ -204,7 +204,7 @@ namespace MManager.Pages.Surveillance.Pages
 
             pnl.Children.Add(cam_name);
             pnl.Children.Add(btn);
-            pnlVidoes.Children.Add(pnl);
+            pnlVideos.Children.Add(pnl);
 
             // Attaches each camera's image to the displayer once, at construction; Display later
             // only starts or refreshes it.
@@ -257,8 +257,8 @@ namespace MManager.Pages.Surveillance.Pages
 
         private void GetVideoWidthHeight(int row, int col, out int width, out int height)
         {
-            double w = MinValue(pnlVidoes?.ActualWidth ?? 1000d, win.ActualWidth - 20);
-            double h = MinValue(pnlVidoes?.ActualHeight ?? 800d, win.ActualHeight - 20);
+            double w = MinValue(pnlVideos?.ActualWidth ?? 1000d, win.ActualWidth - 20);
+            double h = MinValue(pnlVideos?.ActualHeight ?? 800d, win.ActualHeight - 20);
             // Subtracts a 20 margin plus a 6-unit gap on each side of every column, e.g. width
             // 1000 with 2 columns gives (1000-20-18)/2 = 481.
             width = Convert.ToInt32((w - 20 - (col + 1) * 6) / col);
@@ -278,7 +278,7 @@ namespace MManager.Pages.Surveillance.Pages
         private void ChangeAllVideoSize(int width, int height)
         {
             Logger.Info(this, $"ChangeAllVideoSize({width}, {height})");
-            UIHelper.FindAllChild<Image>(pnlVidoes).ForEach(img =>
+            UIHelper.FindAllChild<Image>(pnlVideos).ForEach(img =>
             {
                 try
                 {
@@ -287,7 +287,7 @@ namespace MManager.Pages.Surveillance.Pages
                 }
                 catch (Exception ex) { Logger.Error(this, ex); }
             });
-            UIHelper.FindAllChild<Button>(pnlVidoes).ForEach(btn =>
+            UIHelper.FindAllChild<Button>(pnlVideos).ForEach(btn =>
             {
                 try
                 {

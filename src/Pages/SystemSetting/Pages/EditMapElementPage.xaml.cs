@@ -60,7 +60,7 @@ public partial class EditMapElementPage : Page
             // Background data is taken directly, without showing the window.
             if(shape== BACKGROUND)
             {
-                data!.data = page.GetBackgoundData();
+                data!.data = page.GetBackgroundData();
             }
         }
         // Reassigning the page's context makes the form pick up the changed data.

@@ -27,16 +27,16 @@ namespace MManager.Pages.SystemSetting.Pages
                 "ELLIPSE" => ellipse,
                 _ => null
             }; 
-            imgPlan.Source = GetBackgoundImage();
+            imgPlan.Source = GetBackgroundImage();
         }
         /// <summary>
         /// 取背景图数据
         /// </summary>
         /// <returns>{w: 0, h: 0}</returns>
-        public string GetBackgoundData()
+        public string GetBackgroundData()
         {
             // For an 800x600 plan this gives {"w":800, "h":600}; with no plan image both are 0.
-            GetBackgoundData(out int w, out int h);
+            GetBackgroundData(out int w, out int h);
             return $"{{\"w\":{w}, \"h\":{h}}}";
         }
         /// <summary>
@@ -45,10 +45,10 @@ namespace MManager.Pages.SystemSetting.Pages
         /// <param name="width"></param>
         /// <param name="height"></param>
         /// <returns></returns>
-        private bool GetBackgoundData(out int width, out int height)
+        private bool GetBackgroundData(out int width, out int height)
         {
             width = height = 0;
-            var img = GetBackgoundImage();
+            var img = GetBackgroundImage();
             if (img is not null)
             {
                 width = img.PixelWidth;
@@ -61,7 +61,7 @@ namespace MManager.Pages.SystemSetting.Pages
         /// 取图区平面布置图背景图
         /// </summary>
         /// <returns></returns>
-        private BitmapImage GetBackgoundImage()
+        private BitmapImage GetBackgroundImage()
         {
             // The plan is read from a per-station folder under the received-data directory; with
             // no station the name segment is empty.
