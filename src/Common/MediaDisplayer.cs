@@ -37,10 +37,10 @@ namespace MManager.Common
         private VideoInfo? info;
 
         /// <summary>检索帧的工作线程，从视频源读取数据到队列</summary>
-        private Thread thread0;
+        private Thread retrievingThread;
 
         /// <summary>显示的工作线程，从队列取出帧并更新到 UI 控件</summary>
-        private Thread thread1;
+        private Thread displayingThread;
 
         /// <summary>关联的 WPF Image 控件列表，支持一个显示器同时显示多路图像</summary>
         private readonly List<Image> images = new List<Image>();
@@ -117,11 +117,11 @@ namespace MManager.Common
                     this.TryInvokeOnOpened();
 
                     // 启动工作线程
-                    thread0 = new Thread(StartRetrieving);
-                    thread0.Start();
+                    retrievingThread = new Thread(StartRetrieving);
+                    retrievingThread.Start();
 
-                    thread1 = new Thread(StartDisplaying);
-                    thread1.Start();
+                    displayingThread = new Thread(StartDisplaying);
+                    displayingThread.Start();
                 }
                 else
                 {
@@ -244,8 +244,8 @@ namespace MManager.Common
         private void StartRetrieving()
         {
             int errCount = 0;
-            int sTick=0, interval;
-            int sTick0 = Environment.TickCount;
+            int lateFrames=0, interval;
+            int startTick = Environment.TickCount;
             // The pace follows the source rate, not the display rate. For example, a 30 fps source
             // gives 33 ms.
             int period = 1000 / (info?.fps ?? DEFAULT_FPS);  // 根据视频帧率计算检索间隔
@@ -256,7 +256,7 @@ namespace MManager.Common
                 errCount += state ? 0 : 1;
 
                 // 计算实际耗时
-                interval = Environment.TickCount - sTick0;
+                interval = Environment.TickCount - startTick;
                 
                 // 动态调整帧率
                 if (interval <= period)
@@ -264,11 +264,11 @@ namespace MManager.Common
                 else
                 {
                     // 耗时过长，按照新的帧率读取相应的帧数
-                    sTick = interval / period;
-                    // This catches up on frames after a slow poll. sTick is post-decremented, so
-                    // it runs quotient+1 times. With period 40 and interval 95, sTick is 2 and
-                    // 3 frames are read.
-                    while (!closing && sTick-- >= 0)
+                    lateFrames = interval / period;
+                    // This catches up on frames after a slow poll. lateFrames is post-decremented,
+                    // so it runs quotient+1 times. With period 40 and interval 95, lateFrames is 2
+                    // and 3 frames are read.
+                    while (!closing && lateFrames-- >= 0)
                     {
                         state = TryPollOneFrame();
                         errCount += state ? 0 : 1;
@@ -278,7 +278,7 @@ namespace MManager.Common
 
                 // The timestamp is taken after the sleep, so the next interval measures only the
                 // polling work.
-                sTick0 = Environment.TickCount;
+                startTick = Environment.TickCount;
             }
 
             // 关闭视频捕获对象

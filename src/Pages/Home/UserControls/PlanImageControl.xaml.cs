@@ -133,11 +133,11 @@ public partial class PlanImageControl : UserControl
         // Panning and zooming stay off until an image has been set.
         ccPlan.IsEnabled = false;
         var path = System.IO.Path.GetFullPath($"{Config.ReceivedDataDir}/{win?.station?.Name}/Plan.jpg");
-        var url0 = $"{Config.CentralServerURL}/Data/{win?.station?.Name}/Plan.jpg";
-        var url1 = $"http://{win?.station?.IP}:{Config.StationHttpPort}/Data/Plan.jpg";
+        var centralServerUrl = $"{Config.CentralServerURL}/Data/{win?.station?.Name}/Plan.jpg";
+        var stationUrl = $"http://{win?.station?.IP}:{Config.StationHttpPort}/Data/Plan.jpg";
         // The central server is tried first; the station is asked only when that download returns
         // false, and both write to the same local path.
-        var downloaded = await DownloadPlanImage(url0, path) || await DownloadPlanImage(url1, path);
+        var downloaded = await DownloadPlanImage(centralServerUrl, path) || await DownloadPlanImage(stationUrl, path);
 
         // A failed download still shows a previously received copy if one exists on disk; with
         // neither, the image stays empty and ccPlan stays disabled.

@@ -85,8 +85,8 @@ namespace MManager.Pages.Surveillance.Pages
 
             // Keeps the current page across layout changes; ChangeToPage clamps it if the new grid
             // has fewer pages.
-            bool abl = int.TryParse(pnlPagination.Tag?.ToString(), out int pageIndex);
-            ChangeToPage(row, col, abl ? pageIndex : 0);
+            bool parsed = int.TryParse(pnlPagination.Tag?.ToString(), out int pageIndex);
+            ChangeToPage(row, col, parsed ? pageIndex : 0);
         }
 
         private void PageNumberButton_Click(object sender, RoutedEventArgs e)

@@ -17,16 +17,16 @@ public partial class EditRS485DevicePage : Page
     private async Task Initialize()
     {
         ObservableCollection<IdName> types = new();
-        var lst0 = await win!.Intf<DBInterface>().List<DictionaryV>();
+        var typeList = await win!.Intf<DBInterface>().List<DictionaryV>();
         // Type names prefer the display name, falling back to the raw name.
-        lst0.ForEach(d => types.Add(new IdName(d.id, d.display_name ?? d.name)));
+        typeList.ForEach(d => types.Add(new IdName(d.id, d.display_name ?? d.name)));
         cmbType.ItemsSource = types;
 
         ObservableCollection<IdName> devices = new();
         // The two lists load one after the other; an exception in the first leaves the device box
         // unfilled.
-        var lst1 = await win!.Intf<DBInterface>().List<EthernetDevice>();
-        lst1.ForEach(d => devices.Add(new IdName(d.id, d.name)));
+        var deviceList = await win!.Intf<DBInterface>().List<EthernetDevice>();
+        deviceList.ForEach(d => devices.Add(new IdName(d.id, d.name)));
         cmbEthernetDevice.ItemsSource = devices;
     }
 }

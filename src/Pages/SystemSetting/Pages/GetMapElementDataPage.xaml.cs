@@ -115,12 +115,12 @@ namespace MManager.Pages.SystemSetting.Pages
         {
             if (sender is Canvas && drawing && shape is not null && e.LeftButton == MouseButtonState.Pressed)
             {
-                Point eP = e.GetPosition(cvBackground);
+                Point endPos = e.GetPosition(cvBackground);
                 // The preview covers the rectangle that GetRect captures, whichever way the drag goes.
-                Canvas.SetLeft(shape, Math.Min(eP.X, beginPos.X));
-                Canvas.SetTop(shape, Math.Min(eP.Y, beginPos.Y));
-                shape?.SetValue(WidthProperty, Math.Abs(eP.X - beginPos.X));
-                shape?.SetValue(HeightProperty, Math.Abs(eP.Y - beginPos.Y));
+                Canvas.SetLeft(shape, Math.Min(endPos.X, beginPos.X));
+                Canvas.SetTop(shape, Math.Min(endPos.Y, beginPos.Y));
+                shape?.SetValue(WidthProperty, Math.Abs(endPos.X - beginPos.X));
+                shape?.SetValue(HeightProperty, Math.Abs(endPos.Y - beginPos.Y));
             }
         }
 

@@ -32,8 +32,8 @@ public partial class PresetRouteControl : UserControl
             var lst = await win.Intf<DBInterface>().List<PresetRouteV>();
             // btnEdit_Click casts ItemsSource back to this collection type, so it must stay an
             // ObservableCollection<PresetRouteV>.
-            ObservableCollection<PresetRouteV> tasks = new ObservableCollection<PresetRouteV>(lst);
-            listView.ItemsSource = tasks;
+            ObservableCollection<PresetRouteV> routes = new ObservableCollection<PresetRouteV>(lst);
+            listView.ItemsSource = routes;
         }
         catch (Exception e) { Logger.Error(this, e); }
     }
@@ -50,8 +50,8 @@ public partial class PresetRouteControl : UserControl
             EditPresetRoutePage page = new EditPresetRoutePage() { DataContext = item };
             if (ShowEditPage(page, false))
             {
-                var data2 = EntityConvertor.Convert<PresetRoute>(page.DataContext);
-                if (await win.Intf<DBInterface>().Update(data2, true))
+                var route = EntityConvertor.Convert<PresetRoute>(page.DataContext);
+                if (await win.Intf<DBInterface>().Update(route, true))
                 {
                     await Reload();
                 }
