@@ -67,9 +67,8 @@ namespace MManager.Common
         /// </summary>
         public static async Task<bool> Request(CameraInterface intf, StationInterface.NameIP station, Camera cam, CameraDisplayer.StreamType type) {
             bool redir = cam.setting.ports[0] > 0;
-            // Parses the name back into the enum, giving the same number as casting; None is 0,
-            // Main 1, Sub 2, Third 3.
-            int cstype = (int)Enum.Parse(typeof(CameraDisplayer.StreamType), type.ToString());
+            // The stream type goes to the station as its number: None is 0, Main 1, Sub 2, Third 3.
+            int cstype = (int)type;
             bool allowed = redir && await NetListener.Available(station.IP, cam.setting.ports[0]) ||
                 !redir && cam.id > 0 && await intf.Activate(cam.id, 1, cstype);
             return allowed;

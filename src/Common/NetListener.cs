@@ -152,7 +152,7 @@ namespace MManager.Common
                     }
                     cache += (bytes, 0, n);  // 将接收的数据追加到缓存末尾
                     // The receiver sees all bytes accumulated so far, not just this chunk.
-                    bool ok = receiver.Invoke(cache);  // 调用回调委托处理缓存数据
+                    receiver.Invoke(cache);  // 调用回调委托处理缓存数据
                 }
                 catch (Exception e)
                 {

@@ -4,8 +4,7 @@ namespace MManager.Remote.StationInterfaces
     {
         public async Task<HttpMethodResult> Version()
         {
-            HttpMethodResult rst = await Get("/Version");
-            return rst;
+            return await Get("/Version");
         }
     }
 }

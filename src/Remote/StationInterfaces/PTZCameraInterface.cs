@@ -53,7 +53,7 @@ namespace MManager.Remote.StationInterfaces
             HttpMethodResult rst = await this.Post("/PTZCamera/ControlCodeList");
             this.message = rst.Succeed ? "" : rst.Data;
             var empty = new string[] { };
-            return rst.Succeed ? ((string[]?)JsonSerializer.Deserialize(rst.Data, typeof(string[]))) ?? empty : empty;
+            return rst.Succeed ? JsonSerializer.Deserialize<string[]>(rst.Data) ?? empty : empty;
         }
 
         public async Task<bool> ControlStart(int cid, string code)

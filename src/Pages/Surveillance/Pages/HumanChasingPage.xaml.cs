@@ -147,7 +147,7 @@ namespace MManager.Pages.Surveillance.Pages {
             // -1 with no displayer skips the station call but still runs the local cleanup.
             int cid = closing?.ID ?? -1;
             if (cid > 0) {
-                bool stopped = await win!.Intf<CameraInterface>().StopDetecting(cid);
+                await win!.Intf<CameraInterface>().StopDetecting(cid);
                 // The flag is cleared whatever StopDetecting returns.
                 ChangeState(cid, false);
             }

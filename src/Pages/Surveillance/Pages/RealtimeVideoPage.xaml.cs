@@ -74,7 +74,7 @@ namespace MManager.Pages.Surveillance.Pages
             Image? img = UIHelper.FindOneChild<Image>(pnlVideos, $"img_{cid}");
             if (img != null && img.Visibility == Visibility.Visible)
             {
-                bool b = win.displayer.Display(cid);
+                win.displayer.Display(cid);
             }
         }
         #region 事件处理函数

@@ -52,7 +52,7 @@ public partial class EditMapElementPage : Page
         if ((shape==RECTANGLE || shape == ELLIPSE) && ShowGetMapElementDataWindow(page) == true)
         {
             // The captured value is stored as JSON text in the model's data field.
-            data!.data = JsonSerializer.Serialize(page.returnData,(JsonSerializerOptions?)null);
+            data!.data = JsonSerializer.Serialize(page.returnData);
             page.rectangle.Visibility = page.ellipse.Visibility = Visibility.Collapsed;
         }
         else

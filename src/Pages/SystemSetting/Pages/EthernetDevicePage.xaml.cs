@@ -26,7 +26,7 @@ namespace MManager.Pages.SystemSetting.Pages
             // Loading is queued on the dispatcher, not awaited here, because a constructor cannot
             // await. The async Reload then runs on the UI thread once the constructor has
             // returned.
-            this.Dispatcher.BeginInvoke((Func<Task>)Reload);
+            this.Dispatcher.BeginInvoke(Reload);
         }
         private async Task Reload()
         {

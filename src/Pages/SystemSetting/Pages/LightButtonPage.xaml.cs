@@ -83,8 +83,7 @@ namespace MManager.Pages.SystemSetting.Pages
         {
             long id = long.Parse((sender as Button)?.CommandParameter.ToString() ?? "-1");
             // The confirmation is shown only for a positive id, and only OK proceeds.
-            bool r = id > 0 && MessageBox.Show("您确认要删除吗？", "提示", MessageBoxButton.OKCancel) == MessageBoxResult.OK;
-            if (r)
+            if (id > 0 && MessageBox.Show("您确认要删除吗？", "提示", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
             {
                 bool result = await win.Intf<DBInterface>().Delete<LightButton>(id);
                 if (result)

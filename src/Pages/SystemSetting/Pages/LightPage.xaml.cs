@@ -71,8 +71,7 @@ namespace MManager.Pages.SystemSetting.Pages
         {
             long id = long.Parse((sender as Button)?.CommandParameter.ToString() ?? "-1");
             // Non-positive ids skip the prompt altogether, and cancelling aborts the delete.
-            bool r = id > 0 && MessageBox.Show("您确认要删除吗？", "提示", MessageBoxButton.OKCancel) == MessageBoxResult.OK;
-            if (r)
+            if (id > 0 && MessageBox.Show("您确认要删除吗？", "提示", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
             {
                 bool result = await win.Intf<DBInterface>().Delete<Light>(id);
                 if (result)

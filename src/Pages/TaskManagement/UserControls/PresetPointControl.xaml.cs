@@ -104,7 +104,7 @@ namespace MManager.Pages.TaskManagement.UserControls
 
         private void btnPTZ_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            string code = (code = (sender as Button)?.CommandParameter.ToString()) is null ? "" : code;
+            string code = (sender as Button)?.CommandParameter.ToString() ?? "";
             // The flag is set while the button is held and stays only if the start call succeeded,
             // so MouseLeave only sends a stop for a movement that began and was not yet released.
             pressing = true;
@@ -112,7 +112,7 @@ namespace MManager.Pages.TaskManagement.UserControls
         }
         private void btnPTZ_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            string code = (code = (sender as Button)?.CommandParameter.ToString()) is null ? "" : code;
+            string code = (sender as Button)?.CommandParameter.ToString() ?? "";
             // Cleared before the stop is queued, so a following MouseLeave does not send a second
             // stop. The stop waits for the start call, so it never reaches the camera first.
             pressing = false;
