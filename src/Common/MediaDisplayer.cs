@@ -49,7 +49,7 @@ namespace MManager.Common
         protected string url = "";
 
         /// <summary>当前的帧率，每秒显示的帧数</summary>
-        protected int fps = 25;
+        protected int fps = DEFAULT_FPS;
 
         /// <summary>帧数据的缓冲队列，用于线程间数据交换</summary>
         Queue<Mat> queue = new Queue<Mat>();

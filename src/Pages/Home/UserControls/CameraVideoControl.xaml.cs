@@ -14,7 +14,7 @@ public partial class CameraVideoControl : UserControl {
     /// The main window is expected to be a MainWindow; both accessors return null otherwise.
     /// </summary>
     MainWindow win => Application.Current.MainWindow as MainWindow;
-    HomePage home => win.pages[0] as HomePage;
+    HomePage home => win.pages[(int)MainWindow.NavigPage.Home] as HomePage;
 
     #region lifecycle
     public CameraVideoControl() {

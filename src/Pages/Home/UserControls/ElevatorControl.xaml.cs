@@ -14,9 +14,9 @@ public partial class ElevatorControl : UserControl {
     }
     public void Load() {
         Dispatcher.BeginInvoke(async () => {
-            var home = win.pages[0] as HomePage;
+            var home = win.pages[(int)MainWindow.NavigPage.Home] as HomePage;
             if (home != null) {
-                // The load message is only posted when page 0 is a HomePage.
+                // The load message is only posted when the Home slot holds a HomePage.
                 string msg = await TryLoadElevators();
                 home.AddSysMsg(msg);
             }

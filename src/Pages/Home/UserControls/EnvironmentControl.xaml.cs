@@ -16,7 +16,7 @@ public partial class EnvironmentControl : UserControl {
     public void Load() {
         Dispatcher.BeginInvoke(async () => {
             listView.ItemsSource = await win.Intf<SensorInterface>().ReadAll();
-            (win.pages[0] as HomePage)?.AddSysMsg($"加载传感器 {win.Intf<SensorInterface>().message}.");
+            (win.pages[(int)MainWindow.NavigPage.Home] as HomePage)?.AddSysMsg($"加载传感器 {win.Intf<SensorInterface>().message}.");
         });
         Visibility = Visibility.Visible;
     }

@@ -16,7 +16,7 @@ public partial class LightControl : UserControl {
     public void Load() {
         Dispatcher.BeginInvoke(async () => {
             listView.ItemsSource = await win.Intf<LightInterface>().Status();
-            (win.pages[0] as HomePage)?.AddSysMsg($"加载灯控器 {win.Intf<LightInterface>().message}.");
+            (win.pages[(int)MainWindow.NavigPage.Home] as HomePage)?.AddSysMsg($"加载灯控器 {win.Intf<LightInterface>().message}.");
         });
         Visibility = Visibility.Visible;
     }

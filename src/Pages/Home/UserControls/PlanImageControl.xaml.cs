@@ -185,7 +185,7 @@ public partial class PlanImageControl : UserControl
         cvsMap.Background = new SolidColorBrush(bg);
 
         //상황판
-        if (win?.pages[0] is HomePage homePage)
+        if (win?.pages[(int)MainWindow.NavigPage.Home] is HomePage homePage)
             homePage.ucCameraVideo.pnlVideo.Background = new SolidColorBrush(bg);
 
         ccPlan.IsEnabled = true;

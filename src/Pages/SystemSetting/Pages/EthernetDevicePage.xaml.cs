@@ -39,7 +39,7 @@ namespace MManager.Pages.SystemSetting.Pages
             {
                 // Load errors go to the first page's message list when it is a HomePage. Otherwise
                 // they are dropped.
-                var hp = win.pages[0] as HomePage;
+                var hp = win.pages[(int)MainWindow.NavigPage.Home] as HomePage;
                 hp?.AddSysMsg(ex.Message);
             }
         }

@@ -42,7 +42,7 @@ namespace MManager.Pages.SystemSetting.Pages
             }
             catch (Exception ex)
             {
-                (win.pages[0] as HomePage)?.AddSysMsg(ex.Message);
+                (win.pages[(int)MainWindow.NavigPage.Home] as HomePage)?.AddSysMsg(ex.Message);
             }
         }
         private async void btnEdit_Click(object sender, RoutedEventArgs e)

@@ -43,7 +43,7 @@ namespace MManager.Pages.SystemSetting.Pages
             }
             catch (Exception ex)
             {
-                (win.pages[0] as Home.HomePage)?.AddSysMsg(ex.Message);
+                (win.pages[(int)MainWindow.NavigPage.Home] as Home.HomePage)?.AddSysMsg(ex.Message);
             }
         }
 
